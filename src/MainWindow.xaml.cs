@@ -1229,6 +1229,6 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
             }    
         }
 
-        private Bus _bus = null;
+        internal Bus _bus = null;
     }
 }

@@ -56,8 +56,12 @@ namespace FalconDemo.ViewModel
         private DelegateCommand _doOpenFileCommand;
         private DelegateCommand _doPrintDialog;
 
-        // KNX Bus
-        private Bus _bus = null;
+        // KNX Bus: the window's, so that Open, Close and every command work on one connection
+        private Bus _bus
+        {
+            get { return _mainWindow._bus; }
+            set { _mainWindow._bus = value; }
+        }
 
         // Constructor
         public MainWindowViewModel(MainWindow mainWindow)
