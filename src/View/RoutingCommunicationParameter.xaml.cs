@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using FalconDemo.Model;
+using FalconDemo.ViewModel;
 
 namespace FalconDemo.View
 {
@@ -14,6 +16,15 @@ namespace FalconDemo.View
         public RoutingCommunicationParameter()
         {
             this.InitializeComponent();
+        }
+
+        private void networkAdapterBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // Not bound: new items would make the box write null and clear the selection.
+            if (e.AddedItems.Count > 0)
+            {
+                ((ConnectionManagerViewModel)DataContext).SelectedConnectionChange = (DemoParameter)e.AddedItems[0];
+            }
         }
     }
 }
