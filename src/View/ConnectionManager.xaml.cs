@@ -15,6 +15,9 @@ namespace FalconDemo.View
 
         private void okButton_Click(object sender, RoutedEventArgs e)
         {
+            // The parameter boxes update the connection when they lose focus, which Enter on the
+            // default button would not cause.
+            okButton.Focus();
             DialogResult = true;
             Close();
         }

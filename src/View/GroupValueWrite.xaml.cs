@@ -15,6 +15,9 @@ namespace FalconDemo.View
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
+            // The hex box updates its value when it loses focus, which Enter on the default button
+            // would not cause.
+            OkButton.Focus();
             DialogResult = true;
             Close();
         }

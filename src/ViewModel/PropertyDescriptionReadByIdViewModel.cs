@@ -1,27 +1,12 @@
 namespace FalconDemo.ViewModel
 {
+    /// <summary>
+    /// The object index, plus the id of one of its properties.
+    /// </summary>
     public class PropertyDescriptionReadByIdViewModel :
-        ViewModelBase
+        ReadObjectTypeViewModel
     {
-        private byte _objectIndex;
         private byte _propertyId;
-
-        public byte ObjectIndex
-        {
-            get
-            {
-                return _objectIndex;
-            }
-
-            set
-            {
-                if (_objectIndex != value)
-                {
-                    _objectIndex = value;
-                    OnPropertyChanged("ObjectIndex");
-                }
-            }
-        }
 
         public byte PropertyId
         {

@@ -1,45 +1,12 @@
 namespace FalconDemo.ViewModel
 {
+    /// <summary>
+    /// The object index and property id, plus the command bytes sent to the function property.
+    /// </summary>
     public class ReadFunctionPropertyViewModel :
-        ViewModelBase
+        PropertyDescriptionReadByIdViewModel
     {
-        private byte _objectIndex;
-        private byte _propertyId;
         private byte[] _command;
-
-        public byte ObjectIndex
-        {
-            get
-            {
-                return _objectIndex;
-            }
-
-            set
-            {
-                if (_objectIndex != value)
-                {
-                    _objectIndex = value;
-                    OnPropertyChanged("ObjectIndex");
-                }
-            }
-        }
-
-        public byte PropertyId
-        {
-            get
-            {
-                return _propertyId;
-            }
-
-            set
-            {
-                if (_propertyId != value)
-                {
-                    _propertyId = value;
-                    OnPropertyChanged("PropertyId");
-                }
-            }
-        }
 
         public byte[] Command
         {
