@@ -22,13 +22,12 @@ namespace Knx.Bus.Common
     }
 
     /// <summary>
-    /// Property data types; each number is the KNX code, whose low nibble is the element size of
-    /// the generic types.
+    /// Property data types: generic elements of one and of five bytes.
     /// </summary>
     public enum PropertyDataType
     {
-        PDT_GENERIC_01 = 0x11,
-        PDT_GENERIC_05 = 0x15
+        PDT_GENERIC_01,
+        PDT_GENERIC_05
     }
 
     public enum BusConnectionStatus
