@@ -122,14 +122,17 @@ namespace Knx.Falcon.Sdk
         public void WriteValue(GroupAddress address, GroupValue value, Priority priority)
         {
             EnsureConnected();
-            XElement entry = FindGroupValue(address);
-            if (entry == null)
+            lock (Installation.Sync)
             {
-                entry = new XElement("groupValue", new XAttribute("address", address.ToString()));
-                Installation.Add(entry);
+                XElement entry = FindGroupValue(address);
+                if (entry == null)
+                {
+                    entry = new XElement("groupValue", new XAttribute("address", address.ToString()));
+                    Installation.Add(entry);
+                }
+                Installation.SetValue(entry, value.Value);
+                entry.SetAttributeValue("bits", value.SizeInBit);
             }
-            Installation.SetValue(entry, value.Value);
-            entry.SetAttributeValue("bits", value.SizeInBit);
 
             var telegram = new GroupValueEventArgs(address, LocalIndividualAddress, priority, value);
             Bus[] receivers;
