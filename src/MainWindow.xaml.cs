@@ -1061,12 +1061,14 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
 
         /// <summary>
         /// Bus events arrive on a non-GUI thread and are re-posted to the dispatcher. Once they are
-        /// on the GUI thread, received group values are ignored.
+        /// on the GUI thread, received group values are appended to the log.
         /// </summary>
         private void BusOnGroupValueReceived(GroupValueEventArgs groupValueEventArgs)
         {
             if (Dispatcher.CheckAccess())
             {
+                ResultText += string.Format("Address {0}, IndividualAddress {1}, TelegramPriority {2}, Value {3}", groupValueEventArgs.Address,
+                    groupValueEventArgs.IndividualAddress, groupValueEventArgs.TelegramPriority, groupValueEventArgs.Value) + Environment.NewLine;
             }
             else //GUI thread
             {
