@@ -122,16 +122,17 @@ namespace Knx.Falcon.Sdk
         public void WriteValue(GroupAddress address, GroupValue value, Priority priority)
         {
             EnsureConnected();
+            ArgumentNullException.ThrowIfNull(value);
             lock (Installation.Sync)
             {
+                // A known group value keeps its size in bits; a new one takes the written size.
                 XElement entry = FindGroupValue(address);
                 if (entry == null)
                 {
-                    entry = new XElement("groupValue", new XAttribute("address", address.ToString()));
+                    entry = new XElement("groupValue", new XAttribute("address", address.ToString()), new XAttribute("bits", value.SizeInBit));
                     Installation.Add(entry);
                 }
                 Installation.SetValue(entry, value.Value);
-                entry.SetAttributeValue("bits", value.SizeInBit);
             }
 
             var telegram = new GroupValueEventArgs(address, LocalIndividualAddress, priority, value);
