@@ -162,14 +162,14 @@ namespace FalconDemo.ViewModel
         /// <summary>
         /// Suffixes accumulate rather than replace one another: "New connection", then "New
         /// connection (0)", then "New connection (0) (1)". The check runs against
-        /// ConfiguredConnections, not against ConnectorParameterList.
+        /// ConfiguredConnections and against ConnectorParameterList, so unsaved entries count too.
         /// </summary>
         private string SearchUniqueName()
         {
             string name = "New connection";
             int count = 0;
 
-            while (ConfiguredConnections.GetSpecifiedConnection(name) != null)
+            while (ConfiguredConnections.GetSpecifiedConnection(name) != null || ConnectorParameterList.Any(p => p.DisplayName == name))
             {
                 name = $"{name} ({count})";
                 count++;
@@ -417,9 +417,9 @@ namespace FalconDemo.ViewModel
                     if (parameterInList != null)
                     {
                         var paramInList = (KnxIpSecureRoutingConnectorParameters)parameterInList.Parameter;
-                        // Null clears the key and so turns security off. Any other text is parsed
-                        // as hex pairs and stored encrypted.
-                        paramInList.BackboneKey = value != null ? new EncryptedBuffer(GroupKeyStringToByte(value)) : null;
+                        // Null or empty text clears the key and so turns security off. Any other
+                        // text is parsed as hex pairs and stored encrypted.
+                        paramInList.BackboneKey = !string.IsNullOrEmpty(value) ? new EncryptedBuffer(GroupKeyStringToByte(value)) : null;
                         ConnectorParameterList = _connectorParameterList;
 
                     }
@@ -733,8 +733,7 @@ namespace FalconDemo.ViewModel
         /// </summary>
         private void Discover()
         {
-            // The wait cursor is reset in finally, so a failed discovery cannot leave it stuck. It
-            // is reset to Arrow rather than cleared.
+            // The wait cursor is cleared in finally, so a failed discovery cannot leave it stuck.
             try
             {
                 System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
@@ -743,7 +742,7 @@ namespace FalconDemo.ViewModel
             }
             finally
             {
-                System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+                System.Windows.Input.Mouse.OverrideCursor = null;
             }
         }
         /// <summary>
@@ -801,6 +800,7 @@ namespace FalconDemo.ViewModel
                 // type reads as None.
                 UpdateValues();
                 OnPropertyChanged("SelectedConnection");
+                OnPropertyChanged("IsSecurityAvailable");
             }
         }
 

@@ -33,7 +33,7 @@ namespace FalconDemo.ViewModel
 
         public bool CanExecute(object parameter)
         {
-            return true;
+            return _canExecute;
         }
 
         public event System.EventHandler CanExecuteChanged;

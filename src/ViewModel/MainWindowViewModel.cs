@@ -689,8 +689,7 @@ namespace FalconDemo.ViewModel
                         if (dataContext != null)
                         {
                             // The wait cursor stays over the whole application until finally
-                            // resets it. That always sets Arrow, not whatever cursor was active
-                            // before.
+                            // clears it.
                             Mouse.OverrideCursor = Cursors.Wait;
 
                             bool result = _bus.Network.IsIndividualAddressFree(dataContext.IndividualAddress);
@@ -703,7 +702,7 @@ namespace FalconDemo.ViewModel
                     }
                     finally
                     {
-                        Mouse.OverrideCursor = Cursors.Arrow;
+                        Mouse.OverrideCursor = null;
                     }
                 }
             }
@@ -1249,8 +1248,9 @@ namespace FalconDemo.ViewModel
                         {
                             // 'as' yields null when the selected parameter is not
                             // ConnectorParameters, and that null is what the Bus constructor
-                            // receives.
+                            // receives. A bus opened before is closed first.
                             var connectorParameters = dataContext.SelectedConnection.Parameter as ConnectorParameters;
+                            Dispose();
                             _bus = new Bus(connectorParameters);
                             // Connect runs before the handlers are attached. If it throws, the
                             // catch below logs the message, no handlers are attached, and no
@@ -1333,7 +1333,13 @@ namespace FalconDemo.ViewModel
         // Disposing is delegated to the MainWindow
         public void Dispose()
         {
-            // Cleanup is handled by the window's localDispose. This class releases nothing itself.
+            // Only the handlers that OpenBusExecuted attached are removed here. The window's
+            // localDispose removes its own, then disconnects and releases the bus.
+            if (_bus != null)
+            {
+                _bus.GroupValueReceived -= BusOnGroupValueReceived;
+                _bus.StateChanged -= BusOnStateChanged;
+            }
             _mainWindow.localDispose();
         }
     }

@@ -54,6 +54,21 @@ namespace FalconDemo.Tests
         }
 
         [Fact]
+        public void ClearedGroupKeyTurnsSecurityOffInTheStore()
+        {
+            var manager = new ConnectionManagerViewModel();
+            manager.GroupKey = "01 02 1F";
+
+            manager.GroupKey = "";
+            manager.DoSaveConnectionCommand.Execute(null);
+            var reopened = new ConnectionManagerViewModel();
+
+            Assert.False(manager.IsSecureEnabled);
+            Assert.False(reopened.IsSecureEnabled);
+            Assert.Null(reopened.GroupKey);
+        }
+
+        [Fact]
         public void SecuritySwitchedOnFillsTheDefaultKeyAndSwitchedOffClearsIt()
         {
             var manager = new ConnectionManagerViewModel();
@@ -141,11 +156,11 @@ namespace FalconDemo.Tests
             manager.DoNewConnectionCommand.Execute(null);
             manager.DoSaveConnectionCommand.Execute(null);
             manager.DoNewConnectionCommand.Execute(null);
-            Assert.Equal("New connection (0)", manager.ConnectionName);
+            Assert.Equal("New connection (0) (1)", manager.ConnectionName);
 
             manager.DoSaveConnectionCommand.Execute(null);
             manager.DoNewConnectionCommand.Execute(null);
-            Assert.Equal("New connection (0) (1)", manager.ConnectionName);
+            Assert.Equal("New connection (0) (1) (2)", manager.ConnectionName);
         }
 
         [Fact]
