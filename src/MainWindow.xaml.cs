@@ -122,8 +122,8 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
 
         /// <summary>
         /// Continuation for every background operation. It always re-enables the command buttons on
-        /// the GUI thread, whether the task faulted or not. The computed message is not displayed
-        /// anywhere.
+        /// the GUI thread, whether the task faulted or not. The message of a faulted task is added
+        /// to the log.
         /// </summary>
         private void OnProcessFinished(Task task)
         {
@@ -139,6 +139,10 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
 
             this.Dispatcher.Invoke(new System.Action(() => //GUI thread
             {
+                if (task.Exception != null)
+                {
+                    ResultText = ResultText + string.Format("Message: {0} ", exceptionMessage) + "\r";
+                }
                 cmdControlEnable(true);
             }));
         }
@@ -247,7 +251,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
         /// A checked and enabled box sends command 106 for that address and sets the repeat
         /// interval to 2000 ms. An unchecked but enabled box stops the timer and sends two writes
         /// on target 0: first min level + 5, then min level after a one-second pause. The timer is
-        /// then restarted.
+        /// then restarted, also when the min level is not a byte; that error is logged.
         /// </summary>
         void toggle_short_address(int nShortAdr)
         {
@@ -274,19 +278,29 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                     timer1.Stop();
                     timer1.Interval = 2500;
                     byteCmdBuf[0] = 0;
-                    // Convert.ToByte throws on non-numeric text or values outside 0–255. Adding 5
-                    // is done in byte arithmetic, so a min level of 251 to 255 wraps around; 253
-                    // becomes 2, for example.
-                    byteCmdBuf[1] = Convert.ToByte(txtMinLevel.Text);
-                    byteCmdBuf[1] += 5;
-                    byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
-                    // This runs from a Click handler on the GUI thread, so the window freezes for
-                    // the whole second.
-                    System.Threading.Thread.Sleep(1000);
-                    
-                    byteCmdBuf[1] = Convert.ToByte(txtMinLevel.Text);
-                    byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
-                    timer1.Start();
+                    try
+                    {
+                        // Convert.ToByte throws on non-numeric text or values outside 0–255.
+                        // Adding 5 is done in byte arithmetic, so a min level of 251 to 255 wraps
+                        // around; 253 becomes 2, for example.
+                        byteCmdBuf[1] = Convert.ToByte(txtMinLevel.Text);
+                        byteCmdBuf[1] += 5;
+                        byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
+                        // This runs from a Click handler on the GUI thread, so the window freezes
+                        // for the whole second.
+                        System.Threading.Thread.Sleep(1000);
+
+                        byteCmdBuf[1] = Convert.ToByte(txtMinLevel.Text);
+                        byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
+                    }
+                    catch (Exception ex)
+                    {
+                        ResultText = ResultText + string.Format("Message: {0} ", ex.Message) + "\r";
+                    }
+                    finally
+                    {
+                        timer1.Start();
+                    }
                 }
 
             }
@@ -385,7 +399,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
 
             // The status is read twice, one second apart, and only the second result is used. If
             // that read fails, byteRespondBuf is null and the indexing throws; the catch below
-            // then throws again while building its message.
+            // then logs the error without status bytes.
             this.Dispatcher.Invoke(new System.Action(() => //GUI thread
             {
                 byteRespondBuf = localDaliReadExecuted(byteCmdBuf);
@@ -398,7 +412,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 catch
                 {
                     string strVal;
-                    strVal = byteRespondBuf[0].ToString() + " : " + byteRespondBuf[1].ToString();
+                    strVal = byteRespondBuf?[0].ToString() + " : " + byteRespondBuf?[1].ToString();
                     ResultText = ResultText + string.Format("Message: Response Error from Dali Interface " + strVal) + "\r";
 
                 }
@@ -431,7 +445,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
             {
                 // The value is read on the GUI thread because the worker cannot touch txtTimeOut.
                 // Text that is not numeric throws here and faults the task. OnProcessFinished
-                // still re-enables the buttons.
+                // logs the message and re-enables the buttons.
                 nTime_out = Convert.ToInt32(txtTimeOut.Text);
             }));
             byteCmdBuf[0] = 101;
@@ -467,9 +481,8 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
             System.Threading.Thread.Sleep(2000);
 
             bool bValideResponse = false;
-            // The loop counter is a byte, so a timeout above 255 never ends the loop, because n
-            // wraps to 0. A timeout of 0 or less skips polling entirely.
-            for (byte n = 0; n < (nTime_out); n++)
+            // A timeout of 0 or less skips polling entirely.
+            for (int n = 0; n < (nTime_out); n++)
             {
                 // The poll request layout for localDaliReadGeneral is elements = 1, index = 1,
                 // object = 5, property = 242, read as PDT_GENERIC_01.
@@ -522,8 +535,8 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 byteRespondBuf = localDaliReadExecuted(byteCmdBuf);
             }));
 
-            // A null or short status response lands in the catch. Building responseLocal there
-            // throws again on the same null, and that exception faults the task.
+            // A null status response lands in the catch, which logs the error without status
+            // bytes.
             try
             {
                 this.Dispatcher.Invoke(new System.Action(() => //GUI thread
@@ -533,7 +546,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
             }
             catch
             {
-                string responseLocal =byteRespondBuf[0].ToString() + " : " + byteRespondBuf[1].ToString() ;
+                string responseLocal =byteRespondBuf?[0].ToString() + " : " + byteRespondBuf?[1].ToString() ;
                 this.Dispatcher.Invoke(new System.Action(() => //GUI thread
                 {
                 ResultText = ResultText + string.Format("Message: Response Error from Dali Interface " + responseLocal) + "\r";
@@ -622,6 +635,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                FalconDemo.View.DeviceAddress deviceAddressWindow = new DeviceAddress();
                 deviceAddressWindow.DataContext = new DeviceAddressViewModel();
                 var addrVM = deviceAddressWindow.DataContext as DeviceAddressViewModel;
+                deviceAddressWindow.Close();
                 addrVM.ConnectionMode = ConnectionModes.DeviceManagement;
 
                 }));
@@ -669,6 +683,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 FalconDemo.View.DeviceAddress deviceAddressWindow = new DeviceAddress();
                 deviceAddressWindow.DataContext = new DeviceAddressViewModel();
                 var addrVM = deviceAddressWindow.DataContext as DeviceAddressViewModel;
+                deviceAddressWindow.Close();
                 addrVM.ConnectionMode = ConnectionModes.DeviceManagement;
                 try
                 {
@@ -691,6 +706,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                     try
                     {
                         var readVM = propertyReadWindow.DataContext as PropertyReadViewModel;
+                        propertyReadWindow.Close();
                         readVM.Elements = Convert.ToByte(1);
                         readVM.Index = Convert.ToByte(1);
                         readVM.ObjectId = Convert.ToByte(5);
@@ -716,6 +732,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                                                       readVM.ObjectId, readVM.PropertyId, readVM.PropertyDataType, readVM.Index, readVM.Elements, bStatus.AsHexString()) + "\r";
                                     FalconDemo.View.PropertyDali propertyDaliEvg = new FalconDemo.View.PropertyDali();
                                     propertyDaliEvg.DataContext = new PropertyDaliViewModel();         
+                                    propertyDaliEvg.Close();
                                 }
                             }
                         }
@@ -748,6 +765,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 FalconDemo.View.DeviceAddress deviceAddressWindow = new DeviceAddress();
                 deviceAddressWindow.DataContext = new DeviceAddressViewModel();
                 var addrVM = deviceAddressWindow.DataContext as DeviceAddressViewModel;
+                deviceAddressWindow.Close();
                 addrVM.ConnectionMode = ConnectionModes.DeviceManagement;
                 try
                 {
@@ -769,6 +787,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                     {
                         
                         var writeVM = propertyWriteWindow.DataContext as PropertyWriteViewModel;
+                        propertyWriteWindow.Close();
                         writeVM.Elements = Convert.ToByte(1);
                         writeVM.Index = Convert.ToByte(1);
                         writeVM.ObjectId = Convert.ToByte(5);
@@ -816,6 +835,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 FalconDemo.View.DeviceAddress deviceAddressWindow = new DeviceAddress();
                 deviceAddressWindow.DataContext = new DeviceAddressViewModel();
                 var addrVM = deviceAddressWindow.DataContext as DeviceAddressViewModel;
+                deviceAddressWindow.Close();
                 addrVM.ConnectionMode = ConnectionModes.DeviceManagement;
                 try
                 {
@@ -836,6 +856,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                     try
                     {
                         var readVM = propertyReadWindow.DataContext as PropertyReadViewModel;
+                        propertyReadWindow.Close();
                         readVM.Elements = Convert.ToByte(1);
                         readVM.Index = Convert.ToByte(1);
                         readVM.ObjectId = Convert.ToByte(5);
@@ -888,6 +909,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 FalconDemo.View.DeviceAddress deviceAddressWindow = new DeviceAddress();
                 deviceAddressWindow.DataContext = new DeviceAddressViewModel();
                 var addrVM = deviceAddressWindow.DataContext as DeviceAddressViewModel;
+                deviceAddressWindow.Close();
                 addrVM.ConnectionMode = ConnectionModes.DeviceManagement;
                 try
                 {
@@ -908,6 +930,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                     try
                     {
                         var readVM = propertyReadWindow.DataContext as PropertyReadViewModel;
+                        propertyReadWindow.Close();
                         readVM.Elements = Convert.ToByte(outBytes[0]);
                         readVM.Index = Convert.ToByte(outBytes[1]);
                         readVM.ObjectId = Convert.ToByte(outBytes[2]);
@@ -1033,8 +1056,9 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                         {
                             var connectorParameter = connectionManagerVM.SelectedConnection.Parameter;
 
-                            // Any previous _bus is overwritten here without being disconnected or
-                            // having its handlers removed.
+                            // Any previous _bus is disconnected and released first, with its
+                            // handlers removed.
+                            localDispose();
                             _bus = new Bus(connectorParameter);
                             _bus.Connect();
 
@@ -1117,8 +1141,8 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
         }
         /// <summary>
         /// Sends the min level from txtMinLevel to the target in Tag. As in cmdOn_Click, an
-        /// untagged group button yields target 0, and text that is not a byte throws an unhandled
-        /// exception on the GUI thread.
+        /// untagged group button yields target 0. Text that is not a byte is logged, and nothing
+        /// is sent.
         /// </summary>
         private void cmdOff_Click(object sender, RoutedEventArgs e)
         {
@@ -1129,7 +1153,15 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
             byte[] byteRespondBuf = new byte[5]; 
 
             byteCmdBuf[0] = Convert.ToByte((btn).Tag);
-            byteCmdBuf[1] = Convert.ToByte(txtMinLevel.Text);
+            try
+            {
+                byteCmdBuf[1] = Convert.ToByte(txtMinLevel.Text);
+            }
+            catch (Exception ex)
+            {
+                ResultText = ResultText + string.Format("Message: {0} ", ex.Message) + "\r";
+                return;
+            }
             byteCmdBuf[2] = 0;
             byteCmdBuf[3] = 0;
             byteCmdBuf[4] = 0;
@@ -1142,7 +1174,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
         /// 0x32 = 50. Each assigned box is then disabled and labelled with its group until the next
         /// status read resets it.
         /// </summary>
-        private void cmdAssignToGroup_Click(object sender, RoutedEventArgs e)
+        private async void cmdAssignToGroup_Click(object sender, RoutedEventArgs e)
         {
             Button btn = (Button)sender;
             object tagValue = btn.Tag;
@@ -1165,10 +1197,9 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                     // they overflow into the address nibble.
                     byteCmdBuf[1] += Convert.ToByte((btn).Tag);
                     byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
-                    // Runs on the GUI thread, so the window freezes for one second per assigned
-                    // address. Sixteen addresses freeze it for 16 s. The buttons disabled above
-                    // never repaint as disabled during the loop.
-                    System.Threading.Thread.Sleep(1000);
+                    // Waits one second per assigned address without blocking the GUI thread.
+                    // The buttons disabled above stay disabled until the loop ends.
+                    await Task.Delay(1000);
                     boxes[i].IsEnabled = false;
                     boxes[i].Content = boxes[i].Content + " G:" + (btn).Tag;
                 }
