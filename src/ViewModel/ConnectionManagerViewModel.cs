@@ -417,9 +417,10 @@ namespace FalconDemo.ViewModel
                     if (parameterInList != null)
                     {
                         var paramInList = (KnxIpSecureRoutingConnectorParameters)parameterInList.Parameter;
-                        // Null or empty text clears the key and so turns security off. Any other
+                        // Null or empty text gives no key and so turns security off. Any other
                         // text is parsed as hex pairs and stored encrypted.
-                        paramInList.BackboneKey = !string.IsNullOrEmpty(value) ? new EncryptedBuffer(GroupKeyStringToByte(value)) : null;
+                        var key = GroupKeyStringToByte(value);
+                        paramInList.BackboneKey = key != null ? new EncryptedBuffer(key) : null;
                         ConnectorParameterList = _connectorParameterList;
 
                     }
