@@ -64,9 +64,9 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 // A checkbox is enabled only when the last status read reported its address bit,
                 // so disabled boxes for absent addresses are never sent a command even if they are
                 // checked.
-                if ((boxes[n].IsEnabled == true) && ((bool)boxes[n].IsChecked == true))
+                if ((boxes[n].IsEnabled == true) && (boxes[n].IsChecked == true))
                 {
-                    if (((bool)boxes[n].IsChecked == true) && (boxes[n].IsEnabled == true))
+                    if ((boxes[n].IsChecked == true) && (boxes[n].IsEnabled == true))
                     {
 
                         // Buffer layout as used throughout this file: byte 0 selects the operation
@@ -367,7 +367,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
             // Command 103 with argument 1 is sent twice, with 2 s after each send. Both sends are
             // unconditional, because write failures are only logged by localDaliWriteExecuted.
             byteCmdBuf[0] = 103;
-            byteCmdBuf[1] = (byte)(1);
+            byteCmdBuf[1] = 1;
             this.Dispatcher.Invoke(new System.Action(() => //GUI thread
               {
                byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
@@ -376,7 +376,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
 
 
             byteCmdBuf[0] = 103;
-            byteCmdBuf[1] = (byte)(1);
+            byteCmdBuf[1] = 1;
              this.Dispatcher.Invoke(new System.Action(() => //GUI thread
               {
                    byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
@@ -386,7 +386,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
             // Command 101 with argument 0 is the same request that the scan and address-new
             // sequences use before reading the status.
             byteCmdBuf[0] = 101;
-            byteCmdBuf[1] = (byte)(0);
+            byteCmdBuf[1] = 0;
              this.Dispatcher.Invoke(new System.Action(() => //GUI thread
               {
                   byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
@@ -449,7 +449,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 nTime_out = Convert.ToInt32(txtTimeOut.Text);
             }));
             byteCmdBuf[0] = 101;
-            byteCmdBuf[1] = (byte)(0);
+            byteCmdBuf[1] = 0;
             byteCmdBuf[2] = 0;
             byteCmdBuf[3] = 0;
             byteCmdBuf[4] = 0;
@@ -473,7 +473,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
 
 
             byteCmdBuf[0] = 102;
-            byteCmdBuf[1] = (byte)(0);
+            byteCmdBuf[1] = 0;
             this.Dispatcher.Invoke(new System.Action(() => //GUI thread
             {
                 byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
@@ -487,7 +487,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 // The poll request layout for localDaliReadGeneral is elements = 1, index = 1,
                 // object = 5, property = 242, read as PDT_GENERIC_01.
                 byteCmdBuf[0] = 1;
-                byteCmdBuf[1] = (byte)(1);
+                byteCmdBuf[1] = 1;
                 byteCmdBuf[2] = 5;
                 byteCmdBuf[3] = 242;
                 try
@@ -521,7 +521,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 }
             }
             byteCmdBuf[0] = 101;
-            byteCmdBuf[1] = (byte)(0);
+            byteCmdBuf[1] = 0;
             System.Threading.Thread.Sleep(1000);
             this.Dispatcher.Invoke(new System.Action(() => //GUI thread
             {
@@ -574,7 +574,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
             byte[] byteCmdBuf = new byte[5];
             byte[] byteRespondBuf = new byte[5];
             byteCmdBuf[0] = 101;
-            byteCmdBuf[1] = (byte)(0);
+            byteCmdBuf[1] = 0;
             byteCmdBuf[2] = 0;
             byteCmdBuf[3] = 0;
             byteCmdBuf[4] = 0;
@@ -624,7 +624,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
             byte[] byteCmdBuf = new byte[5];
             byte[] byteRespondBuf = new byte[5];
             byteCmdBuf[0] = 101;
-            byteCmdBuf[1] = (byte)(0);
+            byteCmdBuf[1] = 0;
             byteCmdBuf[2] = 0;
             byteCmdBuf[3] = 0;
             byteCmdBuf[4] = 0;
@@ -707,10 +707,10 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                     {
                         var readVM = propertyReadWindow.DataContext as PropertyReadViewModel;
                         propertyReadWindow.Close();
-                        readVM.Elements = Convert.ToByte(1);
-                        readVM.Index = Convert.ToByte(1);
-                        readVM.ObjectId = Convert.ToByte(5);
-                        readVM.PropertyId = Convert.ToByte(247);
+                        readVM.Elements = 1;
+                        readVM.Index = 1;
+                        readVM.ObjectId = 5;
+                        readVM.PropertyId = 247;
                         readVM.PropertyDataType = PropertyDataType.PDT_GENERIC_05;
                         
                         if (readVM != null)
@@ -788,10 +788,10 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                         
                         var writeVM = propertyWriteWindow.DataContext as PropertyWriteViewModel;
                         propertyWriteWindow.Close();
-                        writeVM.Elements = Convert.ToByte(1);
-                        writeVM.Index = Convert.ToByte(1);
-                        writeVM.ObjectId = Convert.ToByte(5);
-                        writeVM.PropertyId = Convert.ToByte(247);
+                        writeVM.Elements = 1;
+                        writeVM.Index = 1;
+                        writeVM.ObjectId = 5;
+                        writeVM.PropertyId = 247;
                         writeVM.PropertyDataType = PropertyDataType.PDT_GENERIC_05;
                  
                         if (writeVM != null)
@@ -857,10 +857,10 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                     {
                         var readVM = propertyReadWindow.DataContext as PropertyReadViewModel;
                         propertyReadWindow.Close();
-                        readVM.Elements = Convert.ToByte(1);
-                        readVM.Index = Convert.ToByte(1);
-                        readVM.ObjectId = Convert.ToByte(5);
-                        readVM.PropertyId = Convert.ToByte(247);
+                        readVM.Elements = 1;
+                        readVM.Index = 1;
+                        readVM.ObjectId = 5;
+                        readVM.PropertyId = 247;
                         readVM.PropertyDataType = PropertyDataType.PDT_GENERIC_05;
 
                         if (readVM != null)
@@ -931,10 +931,10 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                     {
                         var readVM = propertyReadWindow.DataContext as PropertyReadViewModel;
                         propertyReadWindow.Close();
-                        readVM.Elements = Convert.ToByte(outBytes[0]);
-                        readVM.Index = Convert.ToByte(outBytes[1]);
-                        readVM.ObjectId = Convert.ToByte(outBytes[2]);
-                        readVM.PropertyId = Convert.ToByte(outBytes[3]);
+                        readVM.Elements = outBytes[0];
+                        readVM.Index = outBytes[1];
+                        readVM.ObjectId = outBytes[2];
+                        readVM.PropertyId = outBytes[3];
                         readVM.PropertyDataType = pDataType;
                         if (readVM != null)
                         {
@@ -1131,7 +1131,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
             byte[] byteCmdBuf = new byte[5];
             byte[] byteRespondBuf = new byte[5];
 
-            byteCmdBuf[0] = Convert.ToByte((btn).Tag);
+            byteCmdBuf[0] = Convert.ToByte(btn.Tag);
             byteCmdBuf[1] = 255;
             byteCmdBuf[2] = 0;
             byteCmdBuf[3] = 0;
@@ -1152,7 +1152,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
             byte[] byteCmdBuf = new byte[5];
             byte[] byteRespondBuf = new byte[5]; 
 
-            byteCmdBuf[0] = Convert.ToByte((btn).Tag);
+            byteCmdBuf[0] = Convert.ToByte(btn.Tag);
             try
             {
                 byteCmdBuf[1] = Convert.ToByte(txtMinLevel.Text);
@@ -1195,13 +1195,13 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                     byteCmdBuf[1] = (byte)(i << 4);
                     // Byte addition with no masking, so group tags must stay within 0 to 15 or
                     // they overflow into the address nibble.
-                    byteCmdBuf[1] += Convert.ToByte((btn).Tag);
+                    byteCmdBuf[1] += Convert.ToByte(btn.Tag);
                     byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
                     // Waits one second per assigned address without blocking the GUI thread.
                     // The buttons disabled above stay disabled until the loop ends.
                     await Task.Delay(1000);
                     boxes[i].IsEnabled = false;
-                    boxes[i].Content = boxes[i].Content + " G:" + (btn).Tag;
+                    boxes[i].Content = boxes[i].Content + " G:" + btn.Tag;
                 }
             }
             cmdControlEnable(true);
