@@ -48,7 +48,6 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
 {
     Byte n;
     byte[] byteCmdBuf = new byte[5];
-    byte[] byteRespondBuf = new byte[5];
     byteCmdBuf[0] = 0;
     byteCmdBuf[1] = 0;
     byteCmdBuf[2] = 0;
@@ -66,20 +65,16 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 // checked.
                 if ((boxes[n].IsEnabled == true) && (boxes[n].IsChecked == true))
                 {
-                    if ((boxes[n].IsChecked == true) && (boxes[n].IsEnabled == true))
-                    {
-
-                        // Buffer layout as used throughout this file: byte 0 selects the operation
-                        // or target and byte 1 carries its argument. For short address n, byte 1
-                        // is n shifted left by one, so address 5 gives 10 and address 15 gives 30.
-                        byteCmdBuf[0] = 106;
-                        byteCmdBuf[1] = (byte)(n << 1);
-                        byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
-                        // Each tick that sent at least one command sets the interval to 1000 ms.
-                        // toggle_short_address sets 2000 or 2500 ms instead, so the period depends
-                        // on which path ran last.
-                        timer1.Interval = 1000;
-                    }
+                    // Buffer layout as used throughout this file: byte 0 selects the operation
+                    // or target and byte 1 carries its argument. For short address n, byte 1
+                    // is n shifted left by one, so address 5 gives 10 and address 15 gives 30.
+                    byteCmdBuf[0] = 106;
+                    byteCmdBuf[1] = (byte)(n << 1);
+                    localDaliWriteExecuted(byteCmdBuf);
+                    // Each tick that sent at least one command sets the interval to 1000 ms.
+                    // toggle_short_address sets 2000 or 2500 ms instead, so the period depends
+                    // on which path ran last.
+                    timer1.Interval = 1000;
                 }
             }
         }));
@@ -256,7 +251,6 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
         void toggle_short_address(int nShortAdr)
         {
             byte[] byteCmdBuf = new byte[5];
-            byte[] byteRespondBuf = new byte[5];
            
             byteCmdBuf[0] = 0;
             byteCmdBuf[1] = 0;
@@ -268,7 +262,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 
                 byteCmdBuf[0] = 106;
                 byteCmdBuf[1] = (byte)(nShortAdr << 1);
-                byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
+                localDaliWriteExecuted(byteCmdBuf);
                 timer1.Interval = 2000;
             }
             else
@@ -285,13 +279,13 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                         // around; 253 becomes 2, for example.
                         byteCmdBuf[1] = Convert.ToByte(txtMinLevel.Text);
                         byteCmdBuf[1] += 5;
-                        byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
+                        localDaliWriteExecuted(byteCmdBuf);
                         // This runs from a Click handler on the GUI thread, so the window freezes
                         // for the whole second.
                         System.Threading.Thread.Sleep(1000);
 
                         byteCmdBuf[1] = Convert.ToByte(txtMinLevel.Text);
-                        byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
+                        localDaliWriteExecuted(byteCmdBuf);
                     }
                     catch (Exception ex)
                     {
@@ -1126,18 +1120,16 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
         private void cmdOn_Click(object sender, RoutedEventArgs e)
         {
             Button btn = (Button)sender;
-            object tagValue = btn.Tag;
            
             byte[] byteCmdBuf = new byte[5];
-            byte[] byteRespondBuf = new byte[5];
 
             byteCmdBuf[0] = Convert.ToByte(btn.Tag);
             byteCmdBuf[1] = 255;
             byteCmdBuf[2] = 0;
             byteCmdBuf[3] = 0;
             byteCmdBuf[4] = 0;
-            byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
-            ResultText = ResultText + string.Format("On {0} ",tagValue ) + "\r";
+            localDaliWriteExecuted(byteCmdBuf);
+            ResultText = ResultText + string.Format("On {0} ", btn.Tag) + "\r";
         }
         /// <summary>
         /// Sends the min level from txtMinLevel to the target in Tag. As in cmdOn_Click, an
@@ -1147,10 +1139,8 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
         private void cmdOff_Click(object sender, RoutedEventArgs e)
         {
             Button btn = (Button)sender;
-            object tagValue = btn.Tag;
   
             byte[] byteCmdBuf = new byte[5];
-            byte[] byteRespondBuf = new byte[5]; 
 
             byteCmdBuf[0] = Convert.ToByte(btn.Tag);
             try
@@ -1165,8 +1155,8 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
             byteCmdBuf[2] = 0;
             byteCmdBuf[3] = 0;
             byteCmdBuf[4] = 0;
-            byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
-            ResultText = ResultText + string.Format("Off {0} ",tagValue ) + "\r";
+            localDaliWriteExecuted(byteCmdBuf);
+            ResultText = ResultText + string.Format("Off {0} ", btn.Tag) + "\r";
         }
         /// <summary>
         /// Sends command 104 for each checked, enabled short address. Byte 1 packs the address into
@@ -1177,10 +1167,8 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
         private async void cmdAssignToGroup_Click(object sender, RoutedEventArgs e)
         {
             Button btn = (Button)sender;
-            object tagValue = btn.Tag;
             
             byte[] byteCmdBuf = new byte[5];
-            byte[] byteRespondBuf = new byte[5];
             byteCmdBuf[0] = 0;
             byteCmdBuf[1] = 0;
             byteCmdBuf[2] = 0;
@@ -1196,7 +1184,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                     // Byte addition with no masking, so group tags must stay within 0 to 15 or
                     // they overflow into the address nibble.
                     byteCmdBuf[1] += Convert.ToByte(btn.Tag);
-                    byteRespondBuf = localDaliWriteExecuted(byteCmdBuf);
+                    localDaliWriteExecuted(byteCmdBuf);
                     // Waits one second per assigned address without blocking the GUI thread.
                     // The buttons disabled above stay disabled until the loop ends.
                     await Task.Delay(1000);
