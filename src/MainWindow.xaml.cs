@@ -20,7 +20,7 @@ namespace FalconDemo
     /// </summary>
     public partial class MainWindow : Window
     {
-        public static System.Timers.Timer timer1;
+        public static System.Timers.Timer blinkTimer;
          public CheckBox[]boxes= new CheckBox[16];
         public MainWindow()
         {
@@ -32,10 +32,10 @@ namespace FalconDemo
             Closing += (sender, args) => (DataContext as IDisposable).Dispose();
             initDaliGroup();
 
-            timer1 = new System.Timers.Timer();
-            timer1.Enabled = false;
-            timer1.Elapsed += new ElapsedEventHandler(timer1_OnTimedEvent);
-            timer1.AutoReset = true;
+            blinkTimer = new System.Timers.Timer();
+            blinkTimer.Enabled = false;
+            blinkTimer.Elapsed += new ElapsedEventHandler(blinkTimer_OnTimedEvent);
+            blinkTimer.AutoReset = true;
         }
         
 /// <summary>
@@ -43,7 +43,7 @@ namespace FalconDemo
 /// access and bus writes are marshalled to the GUI thread through Dispatcher.Invoke, which blocks
 /// this thread until they finish.
 /// </summary>
-private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
+private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
 
 {
     Byte n;
@@ -74,7 +74,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                     // Each tick that sent at least one command sets the interval to 1000 ms.
                     // toggle_short_address sets 2000 or 2500 ms instead, so the period depends
                     // on which path ran last.
-                    timer1.Interval = 1000;
+                    blinkTimer.Interval = 1000;
                 }
             }
         }));
@@ -95,8 +95,8 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 // The Click event is used rather than Checked or Unchecked, so only user clicks
                 // trigger a bus command. Setting IsChecked in code, as disable_all_shorts does,
                 // sends nothing.
-                boxes[i].Click += new RoutedEventHandler(checkBox_Checked_1);
-                // The Tag holds the short address as an int. checkBox_Checked_1 reads it back to
+                boxes[i].Click += new RoutedEventHandler(checkBox_Click);
+                // The Tag holds the short address as an int. checkBox_Click reads it back to
                 // choose the target.
                 boxes[i].Tag = i;
                
@@ -263,14 +263,14 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 byteCmdBuf[0] = 106;
                 byteCmdBuf[1] = (byte)(nShortAdr << 1);
                 localDaliWriteExecuted(byteCmdBuf);
-                timer1.Interval = 2000;
+                blinkTimer.Interval = 2000;
             }
             else
             {
                 if (boxes[nShortAdr].IsEnabled == true)
                 {
-                    timer1.Stop();
-                    timer1.Interval = 2500;
+                    blinkTimer.Stop();
+                    blinkTimer.Interval = 2500;
                     byteCmdBuf[0] = 0;
                     try
                     {
@@ -293,7 +293,7 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                     }
                     finally
                     {
-                        timer1.Start();
+                        blinkTimer.Start();
                     }
                 }
 
@@ -1200,10 +1200,10 @@ private void timer1_OnTimedEvent(object source, ElapsedEventArgs e)
                 toggle_short_address(0);
         }
         /// <summary>
-        /// Toggles the clicked address and logs the new state. The command is sent even when the
-        /// box is disabled is impossible here, because disabled checkboxes do not raise Click.
+        /// Toggles the clicked address and logs the new state. A disabled box sends nothing,
+        /// because disabled checkboxes do not raise Click.
         /// </summary>
-        private void checkBox_Checked_1(object sender, RoutedEventArgs e)
+        private void checkBox_Click(object sender, RoutedEventArgs e)
         {
             CheckBox chkBox = (CheckBox)sender;
             object tagValue = chkBox.Tag;
