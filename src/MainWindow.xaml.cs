@@ -93,7 +93,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                 boxes[i].IsEnabled = false;
                 boxes[i].IsChecked = false;
                 // The Click event is used rather than Checked or Unchecked, so only user clicks
-                // trigger a bus command. Setting IsChecked in code, as disable_all_shorts does,
+                // trigger a bus command. Setting IsChecked in code, as update_short_addresses does,
                 // sends nothing.
                 boxes[i].Click += new RoutedEventHandler(checkBox_Click);
                 // The Tag holds the short address as an int. checkBox_Click reads it back to
@@ -193,7 +193,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
         /// addresses 0, 2 and 15. All boxes are unchecked and their labels reset, which also strips
         /// any " G:" group suffix. Passing (0, 0) disables all of them.
         /// </summary>
-        void disable_all_shorts(byte most, byte least)
+        void update_short_addresses(byte most, byte least)
         {
             int i = 0;
             for (i = 0; i < 8; i++)
@@ -308,7 +308,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
         private void cmdDeleteAllShort_Click(object sender, RoutedEventArgs e)
          {
               cmdControlEnable(false);
-              disable_all_shorts(0,0);
+              update_short_addresses(0,0);
              Task task = Task.Factory.StartNew(cmdDeleteAllShort);
              task.ContinueWith(OnProcessFinished);
 
@@ -401,7 +401,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                 byteRespondBuf = localDaliReadExecuted(byteCmdBuf);
                 try
                 {
-                    disable_all_shorts(byteRespondBuf[0], byteRespondBuf[1]);
+                    update_short_addresses(byteRespondBuf[0], byteRespondBuf[1]);
                 }
                 catch
                 {
@@ -418,7 +418,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
         private void cmdAddressNewEvg_Click(object sender, RoutedEventArgs e)
         {
             cmdControlEnable(false);
-            disable_all_shorts(0, 0);
+            update_short_addresses(0, 0);
 
             Task task = Task.Factory.StartNew(cmdAddressNewEvg);
             task.ContinueWith(OnProcessFinished);
@@ -535,7 +535,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
             {
                 this.Dispatcher.Invoke(new System.Action(() => //GUI thread
                 {
-                    disable_all_shorts(byteRespondBuf[0], byteRespondBuf[1]);
+                    update_short_addresses(byteRespondBuf[0], byteRespondBuf[1]);
                 }));
             }
             catch
@@ -551,7 +551,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
         private void cmdScanExisting_Click(object sender, RoutedEventArgs e)
         {
             cmdControlEnable(false);
-            disable_all_shorts(0, 0);
+            update_short_addresses(0, 0);
 
             Task task = Task.Factory.StartNew(localcmdScanExisting);
             task.ContinueWith(OnProcessFinished);
@@ -587,7 +587,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                 // than the worker.
                 System.Threading.Thread.Sleep(500);
                 byteRespondBuf = localDaliReadExecuted(byteCmdBuf);
-                disable_all_shorts(byteRespondBuf[0], byteRespondBuf[1]);
+                update_short_addresses(byteRespondBuf[0], byteRespondBuf[1]);
                 radioButtonConnected.IsChecked = true;
 
             }));
@@ -605,7 +605,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
         public void localProgConnectExecuted()
         {
             cmdControlEnable(false);
-            disable_all_shorts(0, 0);
+            update_short_addresses(0, 0);
             Task task = Task.Factory.StartNew(localcmdProgConnect);
             task.ContinueWith(OnProcessFinished);
         }
@@ -640,7 +640,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                 byteRespondBuf = localDaliReadExecuted(byteCmdBuf);
                 System.Threading.Thread.Sleep(500);
                 byteRespondBuf = localDaliReadExecuted(byteCmdBuf);
-                disable_all_shorts(byteRespondBuf[0], byteRespondBuf[1]);
+                update_short_addresses(byteRespondBuf[0], byteRespondBuf[1]);
                 radioButtonConnected.IsChecked = true;
 
              }));
@@ -659,7 +659,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
         /// Reads the gateway status property (object 5, property 247, PDT_GENERIC_05) at the
         /// address typed in phKNXaddr. The ballast grid is shown only after a successful read. The
         /// first two status bytes give the occupied short addresses, as decoded in
-        /// disable_all_shorts.
+        /// update_short_addresses.
         /// </summary>
         public void localDaliExecuted()
         {
@@ -717,7 +717,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                                 // At least five bytes are expected. A shorter array throws
                                 // IndexOutOfRange, which is reported as "Invalid response".
                                 txtDaliStatus.Text = bStatus[0] + " " + bStatus[1] + " " + bStatus[2] + " " + bStatus[3] + " " + bStatus[4];
-                                disable_all_shorts(bStatus[0], bStatus[1]);
+                                update_short_addresses(bStatus[0], bStatus[1]);
                                 radioButtonConnected.IsChecked = true;
                                 gridDaliGroup.Visibility = Visibility.Visible;
                                 if (bStatus != null)
