@@ -749,7 +749,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
       /// </summary>
       public byte[] localDaliWriteExecuted(byte[] outBytes)
         {
-            byte[] dupStatus = null;
+            byte[] response = null;
             if (_bus == null)
             {
                 ShowMessageBoxWhenBusIsNotConnected();
@@ -770,7 +770,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                     radioButtonConnected.IsChecked = false;
                     txtDaliStatus.Text = "Wrong addr format";
                     ResultText = ResultText + string.Format("Message: Wrong address format ") + "\r";
-                    return dupStatus;
+                    return response;
                 }
                
                 if (addrVM != null)
@@ -796,19 +796,19 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                                                                                          writeVM.Elements, outBytes, writeVM.Verify);
                                 ResultText = ResultText + string.Format("Write: ObjectId = {0} PropertyId = {1} PropertyDataType: {2} Index: {3} Elements: {4} Data: {5}",
                                                   writeVM.ObjectId, writeVM.PropertyId, writeVM.PropertyDataType, writeVM.Index, writeVM.Elements, outBytes.AsHexString()) + "\r";
-                                dupStatus = outBytes;
-                                return dupStatus;
+                                response = outBytes;
+                                return response;
                             }
                         }
                     }
                     catch (Exception ex)
                     {
                         ResultText = ResultText + string.Format("Message: {0} ", ex.Message) + "\r";
-                        return dupStatus;
+                        return response;
                     }
                 }
             }
-            return dupStatus;
+            return response;
         }
 
 
@@ -819,7 +819,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
         /// </summary>
         public byte[] localDaliReadExecuted(byte[] outBytes)
         {
-            byte[] dupStatus = null;
+            byte[] response = null;
             if (_bus == null)
             {
                 ShowMessageBoxWhenBusIsNotConnected();
@@ -840,7 +840,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                     radioButtonConnected.IsChecked = false;
                     txtDaliStatus.Text = "Wrong addr format";
                     ResultText = ResultText + string.Format("Message: Wrong address format ") + "\r";
-                    return dupStatus;
+                    return response;
                 }
 
                 if (addrVM != null)
@@ -861,14 +861,14 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                         {
                             using (Device device = _bus.OpenDevice(addrVM.IndividualAddress, addrVM.ConnectionMode))
                             {
-                                dupStatus = device.ReadProperty(readVM.ObjectId, readVM.PropertyId, readVM.PropertyDataType, readVM.Index,
+                                response = device.ReadProperty(readVM.ObjectId, readVM.PropertyId, readVM.PropertyDataType, readVM.Index,
                                                                                              readVM.Elements);
                                 if (outBytes != null)
                                 {
-                                    txtDaliStatus.Text = dupStatus[0] + " " + dupStatus[1] + " " + dupStatus[2] + " " + dupStatus[3] + " " + dupStatus[4];
+                                    txtDaliStatus.Text = response[0] + " " + response[1] + " " + response[2] + " " + response[3] + " " + response[4];
                                     radioButtonConnected.IsChecked = true;
                                     ResultText = ResultText + string.Format("Read: ObjectId = {0} PropertyId = {1} PropertyDataType: {2} Index: {3} Elements: {4} Data: {5}",
-                                                      readVM.ObjectId, readVM.PropertyId, readVM.PropertyDataType, readVM.Index, readVM.Elements, dupStatus.AsHexString()) + "\r";
+                                                      readVM.ObjectId, readVM.PropertyId, readVM.PropertyDataType, readVM.Index, readVM.Elements, response.AsHexString()) + "\r";
                                 }
                               
                             }
@@ -879,11 +879,11 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                         radioButtonConnected.IsChecked = false;
                         txtDaliStatus.Text = "Invalid response";
                         ResultText = ResultText + string.Format("Message: {0} ", ex.Message) + "\r";
-                        return dupStatus;
+                        return response;
                     }
                 }
             }
-            return dupStatus;
+            return response;
         }
         /// <summary>
         /// Generic property read. outBytes supplies elements, index, object and property in bytes 0
@@ -893,7 +893,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
         /// </summary>
         public byte[] localDaliReadGeneral(byte[] outBytes, PropertyDataType pDataType)
         {
-            byte[] dupStatus = null;
+            byte[] response = null;
             if (_bus == null)
             {
                 ShowMessageBoxWhenBusIsNotConnected();
@@ -914,7 +914,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                     radioButtonConnected.IsChecked = false;
                     txtDaliStatus.Text = "Wrong addr format";
                     ResultText = ResultText + string.Format("Message: Wrong address format ") + "\r";
-                    return dupStatus;
+                    return response;
                 }
 
                 if (addrVM != null)
@@ -935,19 +935,19 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                             using (Device device = _bus.OpenDevice(addrVM.IndividualAddress, addrVM.ConnectionMode))
                             {
 
-                                dupStatus = device.ReadProperty(readVM.ObjectId, readVM.PropertyId, readVM.PropertyDataType, readVM.Index,
+                                response = device.ReadProperty(readVM.ObjectId, readVM.PropertyId, readVM.PropertyDataType, readVM.Index,
                                                                                              readVM.Elements);
                                 if (outBytes != null)
                                 {
                                     if (readVM.PropertyId == 247)
                                     {
-                                        txtDaliStatus.Text = dupStatus[0] + " " + dupStatus[1] + " " + dupStatus[2] + " " + dupStatus[3] + " " + dupStatus[4];
+                                        txtDaliStatus.Text = response[0] + " " + response[1] + " " + response[2] + " " + response[3] + " " + response[4];
                                         radioButtonConnected.IsChecked = true;
                                     }
                                     else
                                     {
                                         ResultText = ResultText + string.Format("Read: ObjectId = {0} PropertyId = {1} PropertyDataType: {2} Index: {3} Elements: {4} Data: {5}",
-                                                          readVM.ObjectId, readVM.PropertyId, readVM.PropertyDataType, readVM.Index, readVM.Elements, dupStatus.AsHexString()) + "\r";
+                                                          readVM.ObjectId, readVM.PropertyId, readVM.PropertyDataType, readVM.Index, readVM.Elements, response.AsHexString()) + "\r";
                                     }
                                 }
                                
@@ -959,11 +959,11 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                         radioButtonConnected.IsChecked = false;
                         txtDaliStatus.Text = "Invalid response";
                         ResultText = ResultText + string.Format("Message: {0} ", ex.Message) + "\r";
-                        return dupStatus;
+                        return response;
                     }
                 }
             }
-            return dupStatus;
+            return response;
         }
 
         /// <summary>
