@@ -166,26 +166,26 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
         /// sequence cannot interleave writes with it. The short-address checkboxes are not included
         /// here.
         /// </summary>
-        void cmdControlEnable(bool cmd)
+        void cmdControlEnable(bool enable)
         {
-            cmdConnect.IsEnabled = cmd;
-            cmdDeleteAll.IsEnabled = cmd;
-            cmdScanExisting.IsEnabled = cmd;
-            cmdAddressNew.IsEnabled = cmd;
-            cmdGroup0.IsEnabled = cmd;
-            cmdGroup1.IsEnabled = cmd;
-            cmdGroup2.IsEnabled = cmd;
-            cmdGroup3.IsEnabled = cmd;
-            cmdBroadcastOn.IsEnabled = cmd;
-            cmdBroadcastOff.IsEnabled = cmd;
-            cmdGr0On.IsEnabled = cmd;
-            cmdGr0Off.IsEnabled = cmd;
-            cmdGr1On.IsEnabled = cmd;
-            cmdGr1Off.IsEnabled = cmd;
-            cmdGr2On.IsEnabled = cmd;
-            cmdGr2Off.IsEnabled = cmd;
-            cmdGr3On.IsEnabled = cmd;
-            cmdGr3Off.IsEnabled = cmd;
+            cmdConnect.IsEnabled = enable;
+            cmdDeleteAll.IsEnabled = enable;
+            cmdScanExisting.IsEnabled = enable;
+            cmdAddressNew.IsEnabled = enable;
+            cmdGroup0.IsEnabled = enable;
+            cmdGroup1.IsEnabled = enable;
+            cmdGroup2.IsEnabled = enable;
+            cmdGroup3.IsEnabled = enable;
+            cmdBroadcastOn.IsEnabled = enable;
+            cmdBroadcastOff.IsEnabled = enable;
+            cmdGr0On.IsEnabled = enable;
+            cmdGr0Off.IsEnabled = enable;
+            cmdGr1On.IsEnabled = enable;
+            cmdGr1Off.IsEnabled = enable;
+            cmdGr2On.IsEnabled = enable;
+            cmdGr2Off.IsEnabled = enable;
+            cmdGr3On.IsEnabled = enable;
+            cmdGr3Off.IsEnabled = enable;
         }
         /// <summary>
         /// Maps the two status bytes to the 16 checkboxes. Bit i of least enables address i, and
@@ -474,7 +474,7 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
             }));
             System.Threading.Thread.Sleep(2000);
 
-            bool bValideResponse = false;
+            bool bValidResponse = false;
             // A timeout of 0 or less skips polling entirely.
             for (int n = 0; n < (nTime_out); n++)
             {
@@ -497,12 +497,12 @@ private void blinkTimer_OnTimedEvent(object source, ElapsedEventArgs e)
                     // busy", and counts as one more iteration.
                     if (byteRespondBuf[0] >= 0x80)
                     {
-                        bValideResponse = true;
+                        bValidResponse = true;
                         System.Threading.Thread.Sleep(2000);
                     }
                     else
                     {
-                        if (bValideResponse == true)
+                        if (bValidResponse == true)
                             break;
                     }
                 }
