@@ -9,7 +9,6 @@ using System.Windows.Input;
 using FalconDemo.Model;
 using FalconDemo.View;
 using Knx.Bus.Common;
-using Knx.Bus.Common.Configuration;
 using Knx.Bus.Common.GroupValues;
 using Knx.Falcon.Sdk;
 using Microsoft.Win32;
@@ -1224,8 +1223,8 @@ namespace FalconDemo.ViewModel
             ConnectionManager dlg = new ConnectionManager { DataContext = new ConnectionManagerViewModel(), Owner = _mainWindow };
             dlg.ShowDialog();
 
-            // The grid is shown even when the dialog is cancelled or no connection is chosen. Line
-            // 1160 repeats this on success.
+            // The grid is shown even when the dialog is cancelled or no connection is chosen. The
+            // try block below repeats this on success.
             _mainWindow.gridComControl.Visibility = System.Windows.Visibility.Visible;
             
             if (dlg.DialogResult.HasValue && dlg.DialogResult.Value)
@@ -1246,10 +1245,8 @@ namespace FalconDemo.ViewModel
                     {
                         try
                         {
-                            // 'as' yields null when the selected parameter is not
-                            // ConnectorParameters, and that null is what the Bus constructor
-                            // receives. A bus opened before is closed first.
-                            var connectorParameters = dataContext.SelectedConnection.Parameter as ConnectorParameters;
+                            // A bus opened before is closed first.
+                            var connectorParameters = dataContext.SelectedConnection.Parameter;
                             Dispose();
                             _bus = new Bus(connectorParameters);
                             // Connect runs before the handlers are attached. If it throws, the
