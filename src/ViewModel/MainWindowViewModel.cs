@@ -37,13 +37,13 @@ namespace FalconDemo.ViewModel
         private DelegateCommand _daliCommand;
         private DelegateCommand _progConnectCommand;
         private DelegateCommand _readPropertyCommand;
-        private DelegateCommand _readPropertyDescriptionById;
-        private DelegateCommand _readPropertyDescriptionByIndex;
+        private DelegateCommand _readPropertyDescriptionByIdCommand;
+        private DelegateCommand _readPropertyDescriptionByIndexCommand;
         private DelegateCommand _readObjectTypeCommand;
         private DelegateCommand _readFunctionPropertyCommand;
         private DelegateCommand _writePropertyCommand;
         private DelegateCommand _doPingCommand;
-        private DelegateCommand _isIndividualAddressFree;
+        private DelegateCommand _isIndividualAddressFreeCommand;
         private DelegateCommand _doLocalIndividualAddressCommand;
         private DelegateCommand _doCheckCommunicationCommand;
         private DelegateCommand _doGetLocalConfigurationCommand;
@@ -53,7 +53,7 @@ namespace FalconDemo.ViewModel
         private DelegateCommand _doExitCommand;
         private DelegateCommand _doSaveAsCommand;
         private DelegateCommand _doOpenFileCommand;
-        private DelegateCommand _doPrintDialog;
+        private DelegateCommand _doPrintCommand;
 
         // KNX Bus: the window's, so that Open, Close and every command work on one connection
         private Bus _bus
@@ -125,11 +125,11 @@ namespace FalconDemo.ViewModel
         {
             get
             {
-                if (_doPrintDialog == null)
+                if (_doPrintCommand == null)
                 {
-                    _doPrintDialog = new DelegateCommand(PrintExecuted, true);
+                    _doPrintCommand = new DelegateCommand(PrintExecuted, true);
                 }
-                return _doPrintDialog;
+                return _doPrintCommand;
             }
         }
 
@@ -281,11 +281,11 @@ namespace FalconDemo.ViewModel
         {
             get
             {
-                if (_readPropertyDescriptionById == null)
+                if (_readPropertyDescriptionByIdCommand == null)
                 {
-                    _readPropertyDescriptionById = new DelegateCommand(ReadPropertyDescriptionByIdExecuted, true);
+                    _readPropertyDescriptionByIdCommand = new DelegateCommand(ReadPropertyDescriptionByIdExecuted, true);
                 }
-                return _readPropertyDescriptionById;
+                return _readPropertyDescriptionByIdCommand;
             }
         }
 
@@ -307,11 +307,11 @@ namespace FalconDemo.ViewModel
         {
             get
             {
-                if (_readPropertyDescriptionByIndex == null)
+                if (_readPropertyDescriptionByIndexCommand == null)
                 {
-                    _readPropertyDescriptionByIndex = new DelegateCommand(ReadPropertyDescriptionByIndexExecuted, true);
+                    _readPropertyDescriptionByIndexCommand = new DelegateCommand(ReadPropertyDescriptionByIndexExecuted, true);
                 }
-                return _readPropertyDescriptionByIndex;
+                return _readPropertyDescriptionByIndexCommand;
             }
         }
 
@@ -441,11 +441,11 @@ namespace FalconDemo.ViewModel
         {
             get
             {
-                if (_isIndividualAddressFree == null)
+                if (_isIndividualAddressFreeCommand == null)
                 {
-                    _isIndividualAddressFree = new DelegateCommand(IsIndividualAddressFreeExecuted, true);
+                    _isIndividualAddressFreeCommand = new DelegateCommand(IsIndividualAddressFreeExecuted, true);
                 }
-                return _isIndividualAddressFree;
+                return _isIndividualAddressFreeCommand;
             }
         }
 
