@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Data;
+using Knx.Bus.Common;
 
 namespace FalconDemo.View
 {
@@ -13,12 +14,7 @@ namespace FalconDemo.View
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var bytes = value as byte[];
-            if (bytes == null)
-            {
-                return "";
-            }
-            return string.Join(" ", bytes.Select(b => b.ToString("X2")));
+            return (value as byte[]).AsHexString();
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
